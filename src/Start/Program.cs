@@ -117,7 +117,7 @@ public static class Program
         {
             Text text = obj.GetComponent<Text>();
             if (text != null && text.enabled)
-                Host.Print("text " + obj.name + ": " + text.text.Replace("\n", " / "));
+                Host.Print("text " + obj.name + ": " + text.text.Replace("\n", " / ") + " " + text.color);
             SpriteRenderer sprite = obj.GetComponent<SpriteRenderer>();
             if (sprite != null)
                 Host.Print("sprite " + obj.name + " at " + (Vector2)obj.transform.position + " " + sprite.color);
