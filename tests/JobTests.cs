@@ -186,4 +186,169 @@ public class JobTests
         Assert.False(BillingManager.IsPurchaseMade());
         Assert.Equal(0, GameScene.progress.coinsNumber);
     }
+
+    [Fact]
+    public void SignInReportsTheBestScoreAndAchievementsWhichTheirScreensShow()
+    {
+        Game.Launch();
+        GameScene.progress.SaveEnemyNumber(12);
+        PlayerPrefs.SetInt("PixelAchievementValue" + ProgressManager.debugSuffix, 600);
+        string signIn = Game.Run("click DebugPassButton", "wait 2");
+        Assert.Contains("game services: signed in", signIn);
+        Assert.Contains("log SendScoreToLeaderboard => 12", signIn);
+        Assert.Contains("log UnlockAchievement => SilverPixel", signIn);
+        Assert.DoesNotContain("GoldenPixel", signIn);
+
+        string screens = Game.Run("click HomeButton", "click LeaderboardButton", "click AchievementsButton");
+        Assert.Contains("leaderboard Score: 12", screens);
+        Assert.Contains("achievements: BronzePixel 100%, SilverPixel 100%, GoldenPixel 0%", screens);
+        Assert.Contains("game services: signed out", Game.Run("click ChallengesButton", "click GameServicesButton", "wait 1"));
+    }
+
+    [Fact]
+    public void ShareSendsTheBestScoreWithAnImage()
+    {
+        Game.Launch();
+        GameScene.progress.SaveEnemyNumber(7);
+        string share = Game.Run("click DebugPassButton", "wait 1", "click ShareButton", "wait 1");
+        Assert.Contains("analytics share", share);
+        Assert.Contains("share sheet: Beat my score 7 in", share);
+        Assert.Contains("with image 512x512", share);
+    }
+
+    [Fact]
+    public void TheRatePromptShowsWhenDueAndRatingOpensTheStore()
+    {
+        Game.Launch();
+        Game.Run("click DebugPassButton", "wait 1", "click HomeButton", "wait 240", "click EndlessButton", "wait 90");
+        string rate = Game.Run("click NoButton", "wait 2", "click RateButton", "wait 1");
+        Assert.Contains("show RateAppMenu", rate);
+        Assert.Contains("open URL market://details?id=com.norsano.nopixels", rate);
+        Assert.Contains("show ModeSelectMenu", rate);
+    }
+
+    [Fact]
+    public void SoundCanBeTurnedOffAndStaysOff()
+    {
+        Game.Launch();
+        string off = Game.Run("click SoundButton", "click RightArrowButton", "look");
+        Assert.Contains("analytics sound on_off=off", off);
+        Assert.DoesNotContain("sound ", off.Substring(off.IndexOf("on_off=off")));
+        Assert.Contains("text SoundOffIcon: SOUND OFF", off);
+
+        string next = Game.Launch(newPlayer: false) + Game.Run("click PlayButton", "wait 3");
+        Assert.DoesNotContain("sound ", next);
+    }
+
+    [Fact]
+    public void TheBackKeyGoesBackPausesAndOffersToQuit()
+    {
+        Game.Launch();
+        Assert.Contains("show ExitAppMenu", Game.Run("key Escape"));
+        Assert.Contains("hide ExitAppMenu", Game.Run("key Escape"));
+        Game.Run("click DebugPassButton", "wait 1");
+        Assert.Contains("show ModeSelectMenu", Game.Run("key Escape"));
+        Assert.Contains("show PauseMenu", Game.Run("click EndlessButton", "wait 1", "key Escape"));
+        Assert.Contains("hide PauseMenu", Game.Run("key Escape"));
+
+        string quit = Game.Run("click PauseButton", "click HomeButton", "wait 2", "wait 0.1", "key Escape", "click QuitButton");
+        Assert.Contains("tapalka OnEnterBackground", quit);
+        Assert.True(Host.quitting);
+    }
+
+    [Fact]
+    public void AnalyticsReportTheSessionAndTheRun()
+    {
+        Assert.Contains("analytics session_start coin_balance=0", Game.Launch());
+        string run = Game.Run("click PlayButton", "wait 2", "background", "foreground", "wait 60", "quit");
+        Assert.Contains("analytics attempt_length_challenge_0 (timed)", run);
+        Assert.Contains("analytics end attempt_length_challenge_0 coins_collected=0 outcome=paused", run);
+        Assert.Contains("analytics tutorial_step_length (timed)", run);
+        Assert.Contains("analytics session_end session_time=60 coin_balance=0", Game.Launch(newPlayer: false));
+    }
+
+    [Fact]
+    public void SlowFramesWarnThenTurnTheEffectsOffForGood()
+    {
+        Game.Launch();
+        string slow = Game.Run("fps 20", "wait 3", "look", "wait 3", "look");
+        Assert.Contains("text PerfomanceWarning", slow);
+        Assert.Contains("sprite WaterWithoutShader", slow);
+        Assert.False(Host.Objects.First(obj => obj.name == "Main Camera").GetComponent<OLDTVScreen>().enabled);
+
+        string reloaded = Game.Run("fps 60", "click DebugPassButton", "wait 1", "look");
+        Assert.Contains("sprite WaterWithoutShader", reloaded);
+        Assert.DoesNotContain("PerfomanceWarning", reloaded);
+    }
+
+    [Fact]
+    public void TheCameraBordersAndBackgroundFitTheScreen()
+    {
+        Game.Launch();
+        Assert.Equal(5f, Camera.main.orthographicSize, 3);
+        Transform top = Host.Objects.First(obj => obj.name == "TopBorder").transform;
+        Assert.Equal(new Vector3(0, 5.125f, 0), top.position);
+        Assert.Equal(new Vector3(7.625f, 1, 1), top.localScale);
+        Assert.Equal(new Vector3(-3.3125f, 0, 0), Host.Objects.First(obj => obj.name == "LeftBorder").transform.position);
+        Assert.Equal(new Vector3(5.625f, 10, 1), Host.Objects.First(obj => obj.name == "Background").transform.localScale);
+    }
+
+    [Fact]
+    public void DebugPassAndResetChangeTheSavedProgress()
+    {
+        Game.Launch();
+        Game.Run("click DebugPassButton", "wait 1", "click DebugPassButton", "wait 1");
+        Assert.Equal(3, GameScene.progress.bestChallengeIndex);
+        GameScene.progress.SaveCoinsNumber(500);
+        GameScene.charactersManager.UnlockCharacter(2);
+
+        Game.Run("click DebugResetButton", "wait 1");
+        Assert.Equal(1, GameScene.progress.bestChallengeIndex);
+        Assert.Equal(0, GameScene.progress.coinsNumber);
+        Assert.False(GameScene.charactersManager.IsCharacterUnlocked(2));
+    }
+
+    [Fact]
+    public void MoreGamesOpensTheAppShelf()
+    {
+        Game.Launch();
+        Assert.Contains("app shelf: more games", Game.Run("click DebugPassButton", "wait 1", "click HomeButton", "click MoreGamesButton"));
+    }
+
+    [Fact]
+    public void DiskStorageKeepsFilesUnderThePersistentDataPath()
+    {
+        Game.Launch();
+        Assert.False(DiskStorage.Exists("notes.txt"));
+        Assert.Null(DiskStorage.Read("notes.txt"));
+        Assert.Equal(string.Empty, DiskStorage.ReadText("notes.txt"));
+
+        DiskStorage.WriteText("notes.txt", "first");
+        DiskStorage.WriteText("notes.txt", "second");
+        Assert.Equal("second", File.ReadAllText(Path.Combine(Application.persistentDataPath, "notes.txt")));
+        DiskStorage.Write("notes.txt", new byte[] { 1, 2 });
+        Assert.Equal(new byte[] { 1, 2 }, DiskStorage.Read("notes.txt"));
+        DiskStorage.Remove("notes.txt");
+        Assert.False(DiskStorage.Exists("notes.txt"));
+    }
+
+    [Fact]
+    public void SoundsPlayAtTheirVolumes()
+    {
+        Game.Launch();
+        string sounds = Game.Run("click PlayButton", "wait 3");
+        Assert.Contains("sound PlayerJump at volume 0.5", sounds);
+        Assert.Contains("sound StartGameplay at volume 1", sounds);
+        Assert.Equal(0.8f, Volumes.Get("GetCoin2"));
+    }
+
+    [Fact]
+    public void TheAudienceServiceAnswersForChildren()
+    {
+        IPsdkAudience audience = new UnityPsdkAudience();
+        Assert.True(((IPsdkService)audience).Setup());
+        Assert.Same(audience, audience.GetImplementation());
+        Assert.Equal(0, audience.GetAge());
+        Assert.Equal(PSDKAudienceMode.CHILDREN, audience.GetAudienceMode());
+    }
 }
