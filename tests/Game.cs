@@ -29,7 +29,9 @@ static class Game
         statics ??= fields.ToDictionary(field => field, field => field.GetValue(null));
         foreach (var pair in statics)
             pair.Key.SetValue(null, pair.Value);
-        return Capture(Program.Launch);
+        string printed = Capture(Program.Launch);
+        UnityEngine.Random.InitState(0);
+        return printed;
     }
 
     public static string Run(params string[] commands)
@@ -37,7 +39,7 @@ static class Game
         return Capture(() => Array.ForEach(commands, Program.Run));
     }
 
-    static string Capture(Action action)
+    public static string Capture(Action action)
     {
         var output = new StringWriter();
         TextWriter console = Console.Out;

@@ -57,7 +57,7 @@ namespace UnityEngine
             inBackground = quitting = false;
             fixedTime = 0;
             frameRate = 60;
-            Random.generator = new System.Random(0);
+            Random.InitState(System.Random.Shared.Next());
             Time.Reset();
             PlayerPrefs.Load();
             Physics2D.Reset();

@@ -172,7 +172,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        internal static System.Random generator = new System.Random(0);
+        static System.Random generator = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            generator = new System.Random(seed);
+        }
 
         public static float value => (float)generator.NextDouble();
 
