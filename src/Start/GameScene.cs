@@ -285,7 +285,7 @@ public static class GameScene
         player.challengeStartScaleTime = 0.5f;
         player.maxMoveVelocity = 1.8f;
         player.moveAccelerationTime = 0.5f;
-        player.jumpVelocity = 7;
+        player.jumpVelocity = 9;
         player.waterJumpVelocity = 3;
         player.maxFallVelocity = 8;
         player.waterFallVelocity = 1.5f;
