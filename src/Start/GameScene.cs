@@ -378,8 +378,7 @@ public static class GameScene
         shareCamera.AddComponent<Camera>().backgroundColor = Color.Hex("#101020");
         shareImage.shareCamera = shareCamera.AddComponent<ShareCamera>();
         shareImage.gameObjects = Make("ShareObjects", null, false);
-        shareImage.scoreText = Label("ShareScore", canvas, "");
-        shareImage.scoreText.transform.parent = shareImage.gameObjects.transform;
+        shareImage.scoreText = Label("ShareScore", shareImage.gameObjects.transform, "");
         shareImage.progress = progress;
         Colorizer SharePixel(int colorIndex)
         {
