@@ -130,6 +130,11 @@ public class JobTests
         Vector2 ball = GameScene.player.body.position;
         Assert.Contains("show PauseMenu", Game.Run("click PauseButton", "wait 2"));
         Assert.Equal(ball, GameScene.player.body.position);
+        Assert.Contains("sound ButtonClick\n", Game.Run("click SoundButton", "click SoundButton"));
+        Transform soundButton = Host.Objects.Last(obj => obj.name == "SoundButton" && obj.activeInHierarchy).transform;
+        Assert.NotEqual(Vector3.one, soundButton.localScale);
+        Game.Run("wait 0.5");
+        Assert.Equal(Vector3.one, soundButton.localScale);
         Assert.Contains("hide PauseMenu", Game.Run("click ResumeButton", "wait 1"));
         Assert.NotEqual(ball, GameScene.player.body.position);
 
