@@ -38,6 +38,9 @@ public class JobTests
         Assert.Contains("text Character0: LOCKED", locked);
         Assert.Contains("PlayButton is disabled", locked);
         Assert.Contains("hide LeftArrowButton", Game.Run("click LeftArrowButton", "click LeftArrowButton"));
+        string shopAndBack = Game.Run("click RightArrowButton", "click RightArrowButton", "click ShopButton", "click HomeButton", "click PlayButton");
+        Assert.Contains("show GameplayMenu", shopAndBack);
+        Assert.Equal(2, GameScene.gameplay.challengeIndex);
     }
 
     [Fact]

@@ -405,6 +405,8 @@ public static class GameScene
         gameplayMenuElement.onShow.Add(gameplayMenu.InitMenu);
         gameplayMenuElement.onShow.Add(back.SetGameplayOrPauseMenu);
         gameplayMenuElement.onHide.Add(back.SetUndefinedMenu);
+        Listen(gameplay.gameObject, "SetChallengeSettings", gameplay.SetChallengeSettings);
+        Listen(gameplay.gameObject, "SetEndlessSettings", gameplay.SetEndlessSettings);
         gameplay.gameplayMenu = gameplayMenu;
         gameplay.pauseMenu = pauseMenu;
         billingManager.shopMenu = shopMenu;
