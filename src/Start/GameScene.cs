@@ -24,7 +24,6 @@ public static class GameScene
     public static FirstMenuShower firstMenuShower;
     public static AndroidBackButton androidBackButton;
     public static GameplayDebug gameplayDebug;
-    public static ScreenSettings screenSettings;
     public static Transform canvas;
 
     static T Manager<T>() where T : Component
@@ -130,11 +129,14 @@ public static class GameScene
         return button;
     }
 
-    static ShareButton MakeShareButton(string name, Transform parent, ShareImage shareImage, params Action[] onClick)
+    /// <summary>
+    /// The disabled share button, shown while there is no score, shares nothing.
+    /// </summary>
+    static ShareButton MakeShareButton(Transform parent, ShareImage shareImage, bool disabled)
     {
-        var button = Button(name, parent, null).gameObject.AddComponent<ShareButton>();
-        button.GetComponent<UIButton>().onClick.Add(button.OnButtonClick);
-        button.GetComponent<UIButton>().onClick.AddRange(onClick);
+        var button = Button(disabled ? "DisabledShareButton" : "ShareButton", parent, null).gameObject.AddComponent<ShareButton>();
+        if (!disabled)
+            button.GetComponent<UIButton>().onClick.AddRange(new Action[] { button.OnButtonClick, gameStats.ShareButton });
         button.scoreText = button.gameObject.AddComponent<Text>();
         button.AppleIcon = Label("AppleIcon", button.transform, "APP STORE").gameObject;
         button.AndroidIcon = Label("AndroidIcon", button.transform, "GOOGLE PLAY").gameObject;
@@ -226,7 +228,7 @@ public static class GameScene
         var camera = Make("Main Camera");
         camera.tag = "MainCamera";
         camera.AddComponent<Camera>().backgroundColor = Color.Hex("#101020");
-        screenSettings = camera.AddComponent<ScreenSettings>();
+        var screenSettings = camera.AddComponent<ScreenSettings>();
         var oldTVScreen = camera.AddComponent<OLDTVScreen>();
         var oldTVTube = camera.AddComponent<OLDTVTube>();
         var vintageFilter = camera.AddComponent<CameraFilterPack_TV_Vintage>();
@@ -420,9 +422,8 @@ public static class GameScene
         Button("EndlessButton", menu, "ENDLESS", Hide("ModeSelectMenu"), Show("GameplayMenu"), gameplay.StartEndlessGameplay);
         Button("ChallengesButton", menu, "CHALLENGES", Hide("ModeSelectMenu"), gameplay.SetChallengeSettings, Show("ChallengeSelectMenu"));
         modeSelectMenu.shopButton = MakeShopButton(menu, shopMenu.OnOpenedFromMainMenu, gameStats.ShopButtonFromModes, Hide("ModeSelectMenu"), Show("ShopMenu"));
-        modeSelectMenu.shareButton = MakeShareButton("ShareButton", menu, shareImage, gameStats.ShareButton);
-        modeSelectMenu.disabledShareButton = MakeShareButton("DisabledShareButton", menu, shareImage);
-        modeSelectMenu.disabledShareButton.GetComponent<UIButton>().onClick.Clear();
+        modeSelectMenu.shareButton = MakeShareButton(menu, shareImage, false);
+        modeSelectMenu.disabledShareButton = MakeShareButton(menu, shareImage, true);
         modeSelectMenu.soundButton = MakeSoundButton(menu);
         var leaderboardButton = Button("LeaderboardButton", menu, "LEADERBOARD").gameObject.AddComponent<LeaderboardButton>();
         leaderboardButton.gameServicesManager = gameServicesManager;
@@ -467,9 +468,8 @@ public static class GameScene
         challengeSelectMenu.homeButtonObject = challengeHomeButton.gameObject;
         challengeSelectMenu.homeButtonColorizer = Colorize(challengeHomeButton.GetComponent<Text>(), 1);
         challengeSelectMenu.shopButton = MakeShopButton(menu, shopMenu.OnOpenedFromChallengesMenu, gameStats.ShopButtonFromChallenges, Hide("ChallengeSelectMenu"), Show("ShopMenu"));
-        challengeSelectMenu.shareButton = MakeShareButton("ShareButton", menu, shareImage, gameStats.ShareButton);
-        challengeSelectMenu.disabledShareButton = MakeShareButton("DisabledShareButton", menu, shareImage);
-        challengeSelectMenu.disabledShareButton.GetComponent<UIButton>().onClick.Clear();
+        challengeSelectMenu.shareButton = MakeShareButton(menu, shareImage, false);
+        challengeSelectMenu.disabledShareButton = MakeShareButton(menu, shareImage, true);
         challengeSelectMenu.soundButton = MakeSoundButton(menu);
         var servicesButton = Button("GameServicesButton", menu, null).gameObject.AddComponent<GoogleServicesButton>();
         servicesButton.GetComponent<UIButton>().onClick.Add(servicesButton.OnButtonClick);
