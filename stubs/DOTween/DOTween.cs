@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 namespace DG.Tweening
 {
-    public enum Ease { Unset, Linear, OutQuad, InOutQuad, InBack, OutBack }
+    public enum Ease { Linear, OutQuad, InOutQuad, InBack, OutBack }
 
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T value);
@@ -116,7 +116,7 @@ namespace DG.Tweening
         }
 
         /// <summary>
-        /// The tween belongs to the object whose member the setter writes, when it is one.
+        /// The tween belongs to the object that made the setter, when it is one.
         /// </summary>
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {

@@ -80,12 +80,6 @@ namespace UnityEngine
         public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
         public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-        public static bool operator ==(Vector3 a, Vector3 b) => (a - b).magnitude < 1e-5f;
-        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-
-        public override bool Equals(object other) => other is Vector3 v && this == v;
-        public override int GetHashCode() => HashCode.Combine(x, y, z);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2})", x, y, z);
     }
 
     /// <summary>
@@ -93,7 +87,7 @@ namespace UnityEngine
     /// </summary>
     public struct Quaternion
     {
-        public float x, y, z, w;
+        public float z, w;
 
         public Vector3 eulerAngles => new Vector3(0, 0, 2 * Mathf.Atan2(z, w) * Mathf.Rad2Deg);
     }
@@ -182,7 +176,7 @@ namespace UnityEngine
         public static float value => (float)generator.NextDouble();
 
         /// <summary>
-        /// Both ends included.
+        /// The maximum is never returned.
         /// </summary>
         public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
 

@@ -11,7 +11,6 @@ namespace UnityEngine
     public class Rigidbody2D : Component
     {
         public float mass = 1;
-        public float gravityScale = 1;
         public bool isKinematic;
         public bool freezeRotation;
         public Vector2 velocity;
@@ -47,7 +46,7 @@ namespace UnityEngine
         internal void Step(float deltaTime)
         {
             if (!isKinematic)
-                velocity += (Physics2D.gravity * gravityScale + force / mass) * deltaTime;
+                velocity += (Physics2D.gravity + force / mass) * deltaTime;
             force = Vector2.zero;
             position += velocity * deltaTime;
         }

@@ -59,7 +59,7 @@ namespace VoxelBusters.NativePlugins
 
     public enum eBillingTransactionState { PURCHASED, FAILED, RESTORED }
 
-    public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS, FAILED }
+    public enum eBillingTransactionVerificationState { NOT_CHECKED, SUCCESS }
 
     public class BillingTransaction
     {
@@ -144,7 +144,7 @@ namespace VoxelBusters.NativePlugins
         public string Identifier { get; set; }
     }
 
-    public enum eLeaderboardTimeScope { TODAY, WEEK, ALL_TIME }
+    public enum eLeaderboardTimeScope { ALL_TIME }
 
     public class LocalUser
     {
