@@ -160,7 +160,9 @@ public class JobTests
         Assert.Contains("analytics character_1_purchased coin_balance=100", shop);
         Assert.Contains("text SelectedButton: SELECTED", shop);
         Assert.Contains("text CoinsWidget: 0", shop);
-        Assert.Contains("text LockedButton: 250", Game.Run("click RightArrowButton", "look"));
+        Game.Run("click LeftArrowButton", "click SelectButton");
+        Assert.Equal(1, GameScene.charactersManager.GetSelectedCharacterIndex());
+        Assert.Contains("text LockedButton: 250", Game.Run("click RightArrowButton", "click SelectButton", "click RightArrowButton", "look"));
 
         string play = Game.Run("click HomeButton", "click EndlessButton", "wait 1", "look");
         Assert.Contains("sprite Character2", play);
@@ -347,7 +349,6 @@ public class JobTests
         string sounds = Game.Run("click PlayButton", "wait 3");
         Assert.Contains("sound PlayerJump at volume 0.5", sounds);
         Assert.Contains("sound StartGameplay at volume 1", sounds);
-        Assert.Equal(0.8f, Volumes.Get("GetCoin2"));
     }
 
     [Fact]

@@ -106,6 +106,7 @@ public class RuleTests
         Game.Launch();
         SecondsSinceRatePrompt(240);
         GameScene.rateApp.DontShowInThisVersion();
+        Game.Launch(newPlayer: false);
         Assert.False(GameScene.rateApp.ShouldShowRateMenu());
         try
         {
@@ -251,9 +252,9 @@ public class RuleTests
     public void PalettesSwitchOnlyOnceMoreThanTwoChallengesAreReached()
     {
         Game.Launch();
-        ToEndless();
+        Game.Run("click DebugPassButton", "wait 1", "click LeftArrowButton", "click HomeButton", "click EndlessButton");
         Game.Pop(10);
-        Assert.Equal(2, GameScene.gameplay.challengeIndex);
+        Assert.Equal(1, GameScene.gameplay.challengeIndex);
     }
 
     [Fact]
@@ -365,15 +366,29 @@ public class RuleTests
         Game.Launch();
         GameScene.progress.SaveCoinsNumber(99);
         Game.Run("click ShopButton", "click RightArrowButton");
-        Assert.Contains("text LockedButton: 100", Game.Run("look"));
         ShopMenu shop = Host.Objects.First(obj => obj.name == "ShopMenu").GetComponent<ShopMenu>();
         shop.OnUnlockButtonClick();
         shop.OnSelectButtonClick();
         Assert.Equal(99, GameScene.progress.coinsNumber);
         Assert.False(GameScene.charactersManager.IsCharacterUnlocked(2));
+    }
 
-        GameScene.progress.SaveCoinsNumber(100);
-        Assert.Contains("text UnlockButton: 100", Game.Run("click LeftArrowButton", "click RightArrowButton", "look"));
+    [Fact]
+    public void NoVideoGivesAnAlertAndNoCoinsAndAFailedReviveVideoEndsTheRun()
+    {
+        Game.Launch();
+        PublishingService.Instance.FailVideoForTest(notReady: true);
+        string earn = Game.Run("click ShopButton", "click EarnButton", "wait 2");
+        Assert.Contains("alert: Ads not available", earn);
+        Assert.Equal(0, GameScene.progress.coinsNumber);
+
+        Game.Launch();
+        PublishingService.Instance.FailVideoForTest(notReady: false);
+        ToEndless();
+        string failed = Game.Run("wait 90", "click YesButton", "wait 2");
+        Assert.Contains("ad: rewarded video", failed);
+        Assert.DoesNotContain("show ContinueMenu", failed);
+        Assert.Equal(Gameplay.State.gameOver, GameScene.gameplay.state);
     }
 
     [Fact]

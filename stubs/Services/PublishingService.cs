@@ -1,5 +1,5 @@
-// Stand-in for the publishing SDK's ad service: the rewarded video is always ready and watched to
-// the end, the interstitial between scenes shows until ads are disabled, and purchases and the app
+// Stand-in for the publishing SDK's ad service: the rewarded video is ready and watched to the end
+// (only a test's own call can make it fail), the interstitial between scenes shows until ads are disabled, and purchases and the app
 // shelf are printed. No ad network is reached. A plain replacement written for this project.
 using System;
 using UnityEngine;
@@ -16,15 +16,27 @@ public class PublishingService
     /// </summary>
     bool adsDisabled => PlayerPrefs.GetInt("PublishingService.AdsDisabled") == 1;
 
+    bool videoReady = true;
+    bool videoWatched = true;
+
+    /// <summary>
+    /// The video is not ready, or it is shown and not watched to the end.
+    /// </summary>
+    internal void FailVideoForTest(bool notReady)
+    {
+        videoReady = !notReady;
+        videoWatched = false;
+    }
+
     public bool IsRewardedVideoReady()
     {
-        return true;
+        return videoReady;
     }
 
     public void ShowRewardedVideo(Action<bool> onVideoFinished)
     {
         Host.Print("ad: rewarded video");
-        Host.Later(NPBinding.answerDelay, () => onVideoFinished(true));
+        Host.Later(NPBinding.answerDelay, () => onVideoFinished(videoWatched));
     }
 
     public void ShowSceneTransition(Action onTransitionDone)
