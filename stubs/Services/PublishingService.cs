@@ -1,6 +1,7 @@
 // Stand-in for the publishing SDK's ad service: the rewarded video is ready and watched to the end
-// (only a test's own call can make it fail), the interstitial between scenes shows until ads are disabled, and purchases and the app
-// shelf are printed. No ad network is reached. A plain replacement written for this project.
+// (only a test's own call can make it fail), the interstitial between scenes shows until ads are
+// disabled, and purchases and the app shelf are printed. No ad network is reached. A plain
+// replacement written for this project.
 using System;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
