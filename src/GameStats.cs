@@ -91,7 +91,7 @@ public class GameStats : MonoBehaviour {
 		}
 	}
 
-	void Start() {
+	void EndPreviousSession() {
 		// The stored time left over from the previous run is reported as that run's session_end
 		// before being reset, because it could not be sent when that run stopped.
 		if (!coldSessionStarted) {
@@ -103,9 +103,10 @@ public class GameStats : MonoBehaviour {
 	}
 
 	void Update() {
-		// SessionStart waits in Update until the analytics object exists, since it may not be
-		// ready during Start.
+		// The previous run's session_end and SessionStart wait in Update until the analytics object
+		// exists, since it may not be ready during Start.
 		if (!coldSessionStarted && FlurryEvents.Analytics != null) {
+			EndPreviousSession();
 			SessionStart();
 			coldSessionStarted = true;
 		}

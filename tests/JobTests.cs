@@ -275,6 +275,12 @@ public class JobTests
         Assert.Contains("analytics end attempt_length_challenge_0 coins_collected=0 outcome=paused", run);
         Assert.Contains("analytics tutorial_step_length (timed)", run);
         Assert.Contains("analytics session_end session_time=60 coin_balance=0", Game.Launch(newPlayer: false));
+
+        PlayerPrefs.SetFloat("RealSessionTime" + ProgressManager.debugSuffix, 60);
+        PSDKMgr.Instance.notReadyForTest = true;
+        Game.Launch(newPlayer: false);
+        PSDKMgr.Instance.notReadyForTest = false;
+        Assert.Contains("analytics session_end session_time=60", Game.Run("wait 0.1"));
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 // Stand-in for the TabTale PSDK plug-in: the analytics service prints every event with its
-// parameters, and the service interfaces that the game's audience service implements. A plain
-// replacement written for this project from the way the game calls it.
+// parameters (only a test's own call can make it not ready yet), and the service interfaces that
+// the game's audience service implements. A plain replacement written for this project from the
+// way the game calls it.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -13,9 +14,14 @@ namespace TabTale.Plugins.PSDK
 
         readonly IPsdkAnalytics analytics = new PrintedAnalytics();
 
+        /// <summary>
+        /// The service has not started yet, as when the game asks for it during its first frame.
+        /// </summary>
+        internal bool notReadyForTest;
+
         public IPsdkAnalytics GetAnalyticsService()
         {
-            return analytics;
+            return notReadyForTest ? null : analytics;
         }
     }
 
