@@ -83,10 +83,10 @@ public class GameStats : MonoBehaviour {
 
 	/// <summary>
 	/// On Android quitting may not raise a pause, so the foreground time is banked here to keep the
-	/// stored session time up to date.
+	/// stored session time up to date, unless a pause has banked it already.
 	/// </summary>
 	void OnApplicationQuit() {
-		if (Application.platform == RuntimePlatform.Android) {
+		if (Application.platform == RuntimePlatform.Android && realTimeOnExitBackground >= realTimeOnEnterBackground) {
 			OnEnterBackground();
 		}
 	}
