@@ -275,7 +275,7 @@ public class Player : MonoBehaviour
         objectTransform.position = challengeStartPosition;
         objectTransform.localScale = challengeStartScale;
         // Scales from challengeStartScale up to one.
-        DOTween.To(() => objectTransform.localScale, x => objectTransform.localScale = x, Vector3.one, challengeStartScaleTime);
+        objectTransform.DOScale(Vector3.one, challengeStartScaleTime);
         body.isKinematic = false;
     }
 
