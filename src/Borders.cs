@@ -16,6 +16,11 @@ public class Borders : MonoBehaviour
         SetBorders();
     }
 
+    private void Update()
+    {
+        SetBorders();
+    }
+
     private void SetBorders()
     {
         // Walls sit just outside the play field: each centre is half the field plus half the wall
