@@ -12,6 +12,7 @@ public class ShareButton : MonoBehaviour
 	public Text scoreText;
 	public ProgressManager progress;
 	public ShareImage shareImage;
+	Texture2D sharedImage;
 
 
 	void Awake ()
@@ -47,7 +48,7 @@ public class ShareButton : MonoBehaviour
 		Debug.LogError (_shareSheet.Text);
 
 		// predefined image
-		_shareSheet.AttachImage (shareImage.MakeShareImage ());
+		_shareSheet.AttachImage (sharedImage = shareImage.MakeShareImage ());
 
 		// Anchors the share popover at the last touch position.
 		NPBinding.UI.SetPopoverPointAtLastTouchPosition ();
@@ -57,5 +58,6 @@ public class ShareButton : MonoBehaviour
 
 	private void OnShareFinished (eShareResult _result)
 	{
+		Destroy (sharedImage);
 	}
 }

@@ -16,7 +16,7 @@ public class ShareImage : MonoBehaviour
     {
         if (Input.GetKeyDown(KeyCode.S))
         {
-            MakeShareImage();
+            Destroy(MakeShareImage());
         }
     }
 
