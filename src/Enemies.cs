@@ -59,7 +59,7 @@ public class Enemies : MonoBehaviour
 
     private void AddEnemy()
     {
-        GameObject o = (GameObject)Instantiate(enemyInstance, GetSpawnPoint(), new Quaternion());
+        GameObject o = Instantiate(enemyInstance, GetSpawnPoint(), new Quaternion());
 
         o.transform.parent = transform;
 
@@ -299,7 +299,7 @@ public class Enemies : MonoBehaviour
         if (gameplay.challengeIndex == progress.maxChallengeIndex)
             return true;
 
-        float chance = (float)(spawnIndex) / 400f;
+        float chance = spawnIndex / 400f;
         return Random.value <= chance;
     }
 

@@ -101,7 +101,7 @@ public class Enemy : MonoBehaviour
                 if (go.name == "LeftBorder")
                     worldSide = -1;
                 if (worldSide != 0)
-                    body.AddForceAtPosition((float)(-worldSide) * borderKickImpulse, objectTransform.TransformPoint(topPoint), ForceMode2D.Impulse);
+                    body.AddForceAtPosition(-worldSide * borderKickImpulse, objectTransform.TransformPoint(topPoint), ForceMode2D.Impulse);
                 if (go.name == "TopBorder")
                     OnTopBorderCollision();
                 break;
@@ -112,8 +112,8 @@ public class Enemy : MonoBehaviour
                 // side.
                 if (body.position.x < engagedRB.position.x)
                     bodySide = -1;
-                body.AddForceAtPosition((float)bodySide * antiStackForce, objectTransform.TransformPoint(topPoint));
-                engagedRB.AddForceAtPosition((float)(-bodySide) * antiStackForce, go.transform.TransformPoint(topPoint));
+                body.AddForceAtPosition(bodySide * antiStackForce, objectTransform.TransformPoint(topPoint));
+                engagedRB.AddForceAtPosition(-bodySide * antiStackForce, go.transform.TransformPoint(topPoint));
                 break;
         }
     }

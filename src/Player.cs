@@ -242,7 +242,7 @@ public class Player : MonoBehaviour
         rotationStepUp = rotationVelocityUp * Time.deltaTime;
         rotationStepDown = rotationVelocityDown * Time.deltaTime;
 
-        moveVelocityStep = maxMoveVelocity / moveAccelerationTime * Time.deltaTime; ;
+        moveVelocityStep = maxMoveVelocity / moveAccelerationTime * Time.deltaTime;
 
         // body.position is the centre, so adding the radius compares the ball's lowest point with
         // the water.
@@ -433,7 +433,7 @@ public class Player : MonoBehaviour
         // example, topContactAngle 45 makes y above 0.707 count as top. A point at the centre
         // normalizes to zero and ends as left.
         Vector2 worldContactPoint = collision.contacts[0].point;
-        Vector2 localContactPoint = (Vector2)objectTransform.InverseTransformPoint(worldContactPoint).normalized;
+        Vector2 localContactPoint = objectTransform.InverseTransformPoint(worldContactPoint).normalized;
 
         float cosFromTopContactAngle = Mathf.Cos(topContactAngle * Mathf.Deg2Rad);
         float cosFromBottomContactAngle = -Mathf.Cos(bottomContactAngle * Mathf.Deg2Rad);

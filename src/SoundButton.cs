@@ -39,7 +39,7 @@ public class SoundButton : MonoBehaviour
 			// Completing any running punch first keeps repeated clicks from stacking scale;
 			// SetUpdate(true) runs the punch even when Time.timeScale is 0.
 			rectTransform.DOKill (true);
-			var tweener = rectTransform.DOPunchScale (new Vector3 (0.1f, 0.1f, 0f), 0.2f, 10, 1f).SetUpdate (true);
+			rectTransform.DOPunchScale (new Vector3 (0.1f, 0.1f, 0f), 0.2f, 10, 1f).SetUpdate (true);
 		}
 	}
 
