@@ -136,10 +136,9 @@ public class GameStats : MonoBehaviour {
 	void OnEnterBackground() {
 		realTimeOnEnterBackground = RealTime();
 
-		// Despite its name this is foreground time, not background time.
-		float backgroundTime = realTimeOnEnterBackground - realTimeOnExitBackground;
-		AddRealSessionTime(backgroundTime);
-		Debug.LogError("tapalka OnEnterBackground: realSessionTime + " + backgroundTime + " = " + GetRealSessionTime());
+		float foregroundTime = realTimeOnEnterBackground - realTimeOnExitBackground;
+		AddRealSessionTime(foregroundTime);
+		Debug.LogError("tapalka OnEnterBackground: realSessionTime + " + foregroundTime + " = " + GetRealSessionTime());
 	}
 
 	void OnExitBackground() {
